@@ -31,7 +31,7 @@ public sealed class PaletteRow
     public string Preview => Item.Kind switch
     {
         ClipKind.Image => "",
-        ClipKind.Files => "📄  " + string.Join("  ·  ", Item.Text.Split('\n', StringSplitOptions.RemoveEmptyEntries)
+        ClipKind.File => "📄  " + string.Join("  ·  ", Item.Text.Split('\n', StringSplitOptions.RemoveEmptyEntries)
             .Select(Path.GetFileName)),
         _ => Item.Text,
     };

@@ -37,14 +37,14 @@ public sealed class Paster
                     data.SetImage(decoder.Frames[0]);
                 }
                 break;
-            case ClipKind.Files:
+            case ClipKind.File:
                 var lines = item.Text.Split('\n', StringSplitOptions.RemoveEmptyEntries);
                 var drop = new System.Collections.Specialized.StringCollection();
                 drop.AddRange(lines);
                 data.SetFileDropList(drop);
                 data.SetText(item.Text);
                 break;
-            case ClipKind.Rtf:
+            case ClipKind.RichText:
                 data.SetText(item.Text, TextDataFormat.UnicodeText);
                 if (!plain && item.RichData is { } rtf)
                 {
