@@ -48,8 +48,8 @@ public partial class App : Application
         _db.Database.EnsureCreated();
         var images = new ImageStore(AppPaths.ImagesDirectory, Cipher.Shared);
         ImageThumbnailCache.Images = images;
-        _store = new ClipStore(_db, images) { MaxItems = _settings.HistoryLimit, RetentionDays = _settings.RetentionDays };
-        _store.EnforceLimits();
+        _store = new ClipStore(_db, images);
+        ApplyLimits();
 
         _monitor = new ClipboardMonitor(_store, _settings);
         _monitor.Start();
@@ -100,14 +100,19 @@ public partial class App : Application
         {
             case nameof(AppSettings.HistoryLimit):
             case nameof(AppSettings.RetentionDays):
-                _store.MaxItems = _settings.HistoryLimit;
-                _store.RetentionDays = _settings.RetentionDays;
-                _store.EnforceLimits();
+                ApplyLimits();
                 break;
             case nameof(AppSettings.Language):
                 LocalizationManager.Apply(_settings.Language);
                 break;
         }
+    }
+
+    private void ApplyLimits()
+    {
+        _store.MaxItems = _settings.HistoryLimit;
+        _store.RetentionDays = _settings.RetentionDays;
+        _store.EnforceLimits();
     }
 
     private Forms.NotifyIcon CreateTray()

@@ -39,12 +39,9 @@ public static class AppIconCache
                     image.Freeze();
                     return image;
                 }
-                catch (Win32Exception)
+                catch (Exception e) when (e is Win32Exception or InvalidOperationException)
                 {
                     // an elevated or exiting process: try the next one
-                }
-                catch (InvalidOperationException)
-                {
                 }
             }
         }
