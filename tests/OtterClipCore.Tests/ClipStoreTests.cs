@@ -74,6 +74,14 @@ public sealed class ClipStoreTests : IDisposable
         _h.Store.Delete(items[0]);
         Assert.False(File.Exists(imageFile));
         Assert.Equal(new[] { "old" }, _h.Store.RecentItems(10).Select(i => i.Text));
+
+        // A pinned item copied again keeps its pin, also when a newer pin stands first.
+        _h.Store.RecordText("new", "a.exe");
+        items = _h.Store.RecentItems(10);
+        _h.Store.TogglePin(items[1]);
+        _h.Store.TogglePin(items[0]);
+        _h.Store.RecordText("old", "a.exe");
+        Assert.Equal(new[] { (true, "new"), (true, "old") }, _h.Store.RecentItems(10).Select(i => (i.IsPinned, i.Text)));
     }
 
     [Fact]

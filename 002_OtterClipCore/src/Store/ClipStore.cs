@@ -30,7 +30,7 @@ public sealed class ClipStore
         _nextSeq = (max ?? 0) + 1;
     }
 
-    /// <summary>Store a captured clipboard, skipping it when it matches the most recent item (same hash); an equal item buried deeper is refreshed.</summary>
+    /// <summary>Store a captured clipboard, skipping it when it matches the most recent item (same hash); an equal item buried deeper is refreshed, keeping its pin.</summary>
     public void RecordContent(ClipContent content, string sourceApp)
     {
         var hash = ContentHash(content);
@@ -46,6 +46,7 @@ public sealed class ClipStore
         }
 
         var item = MakeItem(content, hash, sourceApp);
+        if (existing is not null) (item.IsPinned, item.PinnedAt) = (existing.IsPinned, existing.PinnedAt); // the refreshed item keeps its pin
         _ctx.Items.Add(item);
         _ctx.SaveChanges();
 
