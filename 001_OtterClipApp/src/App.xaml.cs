@@ -58,8 +58,8 @@ public partial class App : Application
         _palette = new PaletteWindow(new PaletteViewModel(_store, int.MaxValue), _settings);
         _palette.PasteRequested += (item, plain) =>
         {
-            paster.WriteToClipboard(item, plain);
-            paster.PasteInto(_palette.PreviousWindow);
+            if (paster.WriteToClipboard(item, plain))
+                paster.PasteInto(_palette.PreviousWindow);
         };
         _hotkey = new HotkeyManager();
         _hotkey.Pressed += _palette.ShowNearCursor;

@@ -22,7 +22,8 @@ public sealed class Paster
         _images = images;
     }
 
-    public void WriteToClipboard(ClipItem item, bool plain)
+    /// <summary>Returns false when the clipboard could not be written, such as while another process holds it.</summary>
+    public bool WriteToClipboard(ClipItem item, bool plain)
     {
         var data = new DataObject();
         switch (item.Kind)
@@ -60,10 +61,12 @@ public sealed class Paster
         try
         {
             System.Windows.Clipboard.SetDataObject(data, copy: true);
+            return true;
         }
         catch (Exception)
         {
             _monitor.SuppressNext = false;
+            return false;
         }
     }
 
