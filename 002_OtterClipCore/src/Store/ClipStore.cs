@@ -139,13 +139,13 @@ public sealed class ClipStore
         if (item.ImageFileRef is { } r) _images.Delete(r);
     }
 
-    /// <summary>Hash of the content for dedup (SHA-256/hex).</summary>
+    /// <summary>Hash of the content for dedup (SHA-256/hex; a file list's is marked apart from equal text).</summary>
     private static string? ContentHash(ClipContent content) => content switch
     {
         ClipContent.Text t => string.IsNullOrWhiteSpace(t.Value) ? null : Sha256(Encoding.UTF8.GetBytes(t.Value)),
         ClipContent.RichText r => Sha256(r.Rtf),
         ClipContent.Image i => Sha256(i.Data),
-        ClipContent.Files f => f.Paths.Count == 0 ? null : Sha256(Encoding.UTF8.GetBytes(string.Join("\n", f.Paths))),
+        ClipContent.Files f => f.Paths.Count == 0 ? null : "file:" + Sha256(Encoding.UTF8.GetBytes(string.Join("\n", f.Paths))),
         _ => null,
     };
 
