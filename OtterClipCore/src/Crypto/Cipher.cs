@@ -35,12 +35,12 @@ namespace OtterClip.Core.Crypto
             using var aes = new AesGcm(_key, TagSize);
             aes.Encrypt(nonce, data, ciphertext, tag);
 
-            var sealed_ = new byte[NonceSize + ciphertext.Length + TagSize];
-            Buffer.BlockCopy(nonce, 0, sealed_, 0, NonceSize);
-            Buffer.BlockCopy(ciphertext, 0, sealed_, NonceSize, ciphertext.Length);
-            Buffer.BlockCopy(tag, 0, sealed_, NonceSize + ciphertext.Length, TagSize);
+            var blob = new byte[NonceSize + ciphertext.Length + TagSize];
+            Buffer.BlockCopy(nonce, 0, blob, 0, NonceSize);
+            Buffer.BlockCopy(ciphertext, 0, blob, NonceSize, ciphertext.Length);
+            Buffer.BlockCopy(tag, 0, blob, NonceSize + ciphertext.Length, TagSize);
 
-            return sealed_;
+            return blob;
         }
 
         public byte[]? Open(byte[] blob)
@@ -107,8 +107,7 @@ namespace OtterClip.Core.Crypto
                 try
                 {
                     var protectedKey = File.ReadAllBytes(keyFilePath);
-                    var key = ProtectedData.Unprotect(protectedKey, Entropy, DataProtectionScope.CurrentUser);
-                    return key;
+                    return ProtectedData.Unprotect(protectedKey, Entropy, DataProtectionScope.CurrentUser);
                 }
                 catch (CryptographicException)
                 {
