@@ -67,9 +67,7 @@ public sealed class PaletteViewModel : INotifyPropertyChanged
 
     private void ReloadKeepingQuery()
     {
-        var query = _query;
         _all = _store.RecentItems(_loadLimit).ToList();
-        _query = query;
         Refilter();
     }
 
